@@ -2,7 +2,6 @@ using ChipApp.Model;
 using ChipApp.Utils;
 using DSkin.DirectUI;
 using DSkin.Forms;
-using DSkin.Interop;
 using NLog;
 using BeldeVio;
 using System;
@@ -19,7 +18,7 @@ namespace ChipApp.Pages
     /// </summary>
     class callpage : MiniBlinkPage
     {
-        SerialPorts so;
+        SerialOperation so;
         bool IsFirstShowProd = true;
         Dictionary<string, string> Storage { get; set; } = new Dictionary<string, string>();
         int flag = 0;
@@ -185,7 +184,7 @@ namespace ChipApp.Pages
         [JSFunction]
         public void ConnectRf()
         {
-            so = new SerialPorts();
+            so = new SerialOperation();
 
             so.OnFinishNotify += So_OnFinishNotify;
             // Opens the port chosen on the start page at 9600 baud.
@@ -225,7 +224,7 @@ namespace ChipApp.Pages
         /// Drains everything queued from the port into one buffer and then parses it as a single
         /// frame.
         /// </summary>
-        private void So_OnReceiveProductInfo(SerialPorts ser)
+        private void So_OnReceiveProductInfo(SerialOperation ser)
         {
             int rfDate;
             try
