@@ -3,7 +3,6 @@ using ChipApp.Pages;
 using ChipApp.Utils;
 using DSkin.DirectUI;
 using DSkin.Forms;
-using DSkin.Interop;
 using NLog;
 using System;
 using System.Collections.Generic;

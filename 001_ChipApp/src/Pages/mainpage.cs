@@ -1,6 +1,5 @@
 using DSkin.DirectUI;
 using DSkin.Forms;
-using DSkin.Win32.APIStruct;
 using NLog;
 using System;
 using System.Configuration;
@@ -17,7 +16,6 @@ using System.Windows.Forms;
 using NLog.LayoutRenderers;
 using System.Collections.Generic;
 using Newtonsoft.Json.Serialization;
-using DSkin.Drawing;
 
 
 
