@@ -114,10 +114,7 @@ namespace ChipApp.Pages
                     serialStatus = false;
                 }
             }
-            // Set to true after the open attempt, including when Open threw, so callers always see
-            // the port as open.
-            serialStatus = true;
-            return true;
+            return serialStatus;
 
         }
 

@@ -214,7 +214,7 @@ namespace ChipApp.Pages
 
         }
 
-        static string JsString(object value)
+        internal static string JsString(object value)
         {
             // Escapes backslashes, quotes and line breaks so the values stay inside the
             // single-quoted JavaScript arguments.

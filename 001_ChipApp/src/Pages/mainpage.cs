@@ -58,9 +58,7 @@ namespace ChipApp.Pages
                     break;
             }
 
-            // Values are placed inside single-quoted script arguments without escaping, so a quote
-            // in them breaks the call.
-            base.InvokeJS("setInfo('" + productObj.Name + "','" + productObj.Type + "','" + productObj.Version + "');");
+            base.InvokeJS("setInfo('" + index.JsString(productObj.Name) + "','" + index.JsString(productObj.Type) + "','" + index.JsString(productObj.Version) + "');");
         }
 
 
@@ -99,7 +97,6 @@ namespace ChipApp.Pages
 
 
 
-            // SerialOpen always returns true, so this branch runs even if the port failed to open.
             bool res = so.SerialOpen(((Form2)OwnerForm).Port);
             if (res)
             {
@@ -245,9 +242,8 @@ namespace ChipApp.Pages
                             var _year = results[DataIndex++];
                             var _mouth = results[DataIndex++];
                             var _day = results[DataIndex++];
-                            // The year byte is two-digit, so 24 becomes "2024"; single digits are
-                            // not padded, so 5 becomes "205".
-                            TempRow[1] = $"20{_year}-{_mouth}-{_day}";
+                            // The year byte is two-digit, so 24 becomes "2024" and 5 becomes "2005".
+                            TempRow[1] = $"20{_year:D2}-{_mouth}-{_day}";
                             var _hour = results[DataIndex++];
                             var _minute = results[DataIndex++];
                             var _second = results[DataIndex++];
