@@ -53,6 +53,13 @@ namespace ChipApp.Tests
         }
 
         [Fact]
+        public void SerialOpenReportsAPortThatDidNotOpen()
+        {
+            Assert.False(new SerialOperation().SerialOpen("/dev/ttyChipAppMissing"));
+            Assert.True(new SerialOperation().SerialOpen(Pages.Port));
+        }
+
+        [Fact]
         public void NunToCharConvertsOnlyItsRange()
         {
             Assert.Equal("0", ServiceAndRecord.NunToChar(48));
