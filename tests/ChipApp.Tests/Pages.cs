@@ -18,7 +18,7 @@ namespace ChipApp.Tests
     static class Pages
     {
         /// <summary>
-        /// The bytes that end every reply; the device pages cut them off before parsing.
+        /// The bytes that end every reply; the start and device pages cut them off before parsing.
         /// </summary>
         public static readonly byte[] Trailer = { 0, 0, 0, 0, 0, 0, 0, 0x01, 0xFF, 0x08, 0x11 };
         static readonly StringWriter output = new StringWriter();
