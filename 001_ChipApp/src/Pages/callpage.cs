@@ -259,8 +259,8 @@ namespace ChipApp.Pages
                               RecieveBuffer[6] == 0x00)
                         {
                             //将RF应答的数据转化为整形
-                            rfDate = (RecieveBuffer[7] << 16) + (RecieveBuffer[8] << 8) +
-                                        RecieveBuffer[9] + RecieveBuffer[10];
+                            rfDate = (RecieveBuffer[7] << 24) + (RecieveBuffer[8] << 16) +
+                                        (RecieveBuffer[9] << 8) + RecieveBuffer[10];
                             // A zero value is ignored, and the lookup runs off the serial thread.
                             if (rfDate != 0)
                             {
