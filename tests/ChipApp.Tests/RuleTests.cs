@@ -70,15 +70,17 @@ namespace ChipApp.Tests
         }
 
         [Theory]
-        [InlineData(".xls", true)]
-        [InlineData(".xlsx", true)]
-        [InlineData(".csv", false)]
-        public void ExcelHelperWritesOnlyWorkbooks(string extension, bool written)
+        [InlineData(".xls", true, false)]
+        [InlineData(".xlsx", true, false)]
+        [InlineData(".csv", false, false)]
+        [InlineData(".xls", true, true)]
+        public void ExcelHelperWritesOnlyWorkbooks(string extension, bool written, bool bareName)
         {
             DataTable data = new DataTable();
             data.Columns.Add("No.");
             data.Rows.Add("0001");
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+            string file = Guid.NewGuid() + extension;
+            if (!bareName) file = Path.Combine(Path.GetTempPath(), file);
             string succeeded = null;
             ExcelHelper excel = new ExcelHelper(file, data);
             excel.ExportSuccess += msg => succeeded = msg;
@@ -87,6 +89,7 @@ namespace ChipApp.Tests
 
             Assert.Equal(written, File.Exists(file));
             Assert.Equal(written ? "导出成功" : null, succeeded);
+            File.Delete(file);
         }
 
         [Fact]

@@ -120,8 +120,8 @@ namespace ChipApp.Utils
 
                     string path = Path.GetDirectoryName(FileName);
                     // A missing target folder is created first, so FileStream does not throw on a
-                    // new path.
-                    if (!Directory.Exists(path))
+                    // new path; a bare file name has no folder and is written where the program runs.
+                    if (path != "" && !Directory.Exists(path))
                     {
                         Directory.CreateDirectory(path);
                     }
