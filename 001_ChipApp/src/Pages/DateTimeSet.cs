@@ -23,13 +23,12 @@ namespace ChipApp.Pages
             Year_ = 0;
             Month_ = 0;
             Day_ = 0;
-            // Convert.ToByte throws for values outside 0 to 255, so a four-digit year fails here
-            // before the range check.
-            Year_ = Convert.ToByte(Year);
+            // The year is range-checked as given, so a four-digit year gets the year message.
+            Year_ = (byte)Year;
             Month_ = Convert.ToByte(Month);
             Day_ = Convert.ToByte(Day);
             // Only the last two digits of the year are valid, for example 24 and not 2024.
-            if (Year_ > 99)
+            if (Year > 99 || Year < 0)
             {
                 MessageBox.Show("年份输入错误", "错误提示");
             }

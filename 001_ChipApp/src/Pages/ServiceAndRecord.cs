@@ -37,14 +37,13 @@ namespace ChipApp.Pages
 
         public static void SetRecordingTimeOut(string TimeOut)
         {
-            if (TimeOut == "")
+            if (!int.TryParse(TimeOut.Trim(), out int _TimeOut))
             {
                 MessageBox.Show("未设置时间", "错误提示");
                 return;
             }
             else
             {
-                int _TimeOut = Convert.ToInt32(TimeOut.Trim());
                 RecordingTimeOut = _TimeOut;                
                 MessageBox.Show("设置成功，设置的值为：" + _TimeOut.ToString() + "秒", "通知");
             }
