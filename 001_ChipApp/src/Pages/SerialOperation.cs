@@ -99,8 +99,10 @@ namespace ChipApp.Pages
                 sp.StopBits = StopBits.One;
                 sp.DataBits = 8;
                 sp.Parity = Parity.None;                               
-                // The handlers are added on every open, so reopening the same instance would
-                // attach them again and raise each event more than once.
+                // The handlers are removed before they are added, so reopening the same instance
+                // raises each event once.
+                sp.DataReceived -= Sp_DataReceived;
+                sp.PinChanged -= SerialPort_PinChanged;
                 sp.DataReceived += new SerialDataReceivedEventHandler(Sp_DataReceived);
                 sp.PinChanged += new SerialPinChangedEventHandler(SerialPort_PinChanged);
                 try
@@ -129,6 +131,7 @@ namespace ChipApp.Pages
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
             return true;

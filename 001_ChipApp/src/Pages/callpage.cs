@@ -22,6 +22,7 @@ namespace ChipApp.Pages
         bool IsFirstShowProd = true;
         Dictionary<string, string> Storage { get; set; } = new Dictionary<string, string>();
         int flag = 0;
+        Logger logger = LogManager.GetCurrentClassLogger();
         public callpage()
         {
             Id = "wrapper";
@@ -275,6 +276,7 @@ namespace ChipApp.Pages
             }
             catch (Exception ex)
             {
+                logger.Error(ex.ToString());
             }
         }
 

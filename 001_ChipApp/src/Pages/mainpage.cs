@@ -141,8 +141,8 @@ namespace ChipApp.Pages
                 }
                 var results = items.ToList();
                 // Drops the last 11 bytes, which are assumed to be the trailing frame bytes; fewer
-                // than 11 buffered bytes makes RemoveRange throw and lands in the catch below.
-                results.RemoveRange(results.Count - 11, 11);
+                // than 11 buffered bytes are all dropped and get the no-data message below.
+                results.RemoveRange(Math.Max(results.Count - 11, 0), Math.Min(results.Count, 11));
                 if (results.Count > 0 &&  results.Count >= 9)
                 {
                     // An 18-byte reply with byte 8 equal to 29 is the product-info answer; the
@@ -276,7 +276,7 @@ namespace ChipApp.Pages
                             }
                             // TimeSent of 0 for unanswered or timed-out calls gives an answer time
                             // of 0:0:0.
-                            var _respondHour = (byte)(TimeSent / 3600);
+                            var _respondHour = (byte)(TimeSent / 3600 % 24);
                             var _respondMinute = (byte)(TimeSent % 3600 / 60);
                             var _respondSecond = (byte)(TimeSent % 60);
                             TempRow[3] = $"{_respondHour}:{_respondMinute}:{_respondSecond}";
@@ -318,6 +318,7 @@ namespace ChipApp.Pages
             catch (Exception ex)
             {
                 logger.Error(ex.ToString());
+                Invoke(new Action(() => base.InvokeJS("resetButtons()")));
                 MessageBox.Show(ex.Message);
             }
 

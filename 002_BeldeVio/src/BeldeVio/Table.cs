@@ -88,12 +88,13 @@ namespace BeldeVio
                     }
                 }
                 hasCalled = true;
-                callTime.year = System.DateTime.Now.Year;
-                callTime.month = System.DateTime.Now.Month;
-                callTime.day = System.DateTime.Now.Day;
-                callTime.hour = System.DateTime.Now.Hour;
-                callTime.minute = System.DateTime.Now.Minute;
-                callTime.sencond = System.DateTime.Now.Second;
+                System.DateTime now = System.DateTime.Now;
+                callTime.year = now.Year;
+                callTime.month = now.Month;
+                callTime.day = now.Day;
+                callTime.hour = now.Hour;
+                callTime.minute = now.Minute;
+                callTime.sencond = now.Second;
                 return true;
             }
             else 
@@ -105,12 +106,13 @@ namespace BeldeVio
             // Unlike the call id, this is an exact match with no masking.
             if (id == responseId && hasCalled)
             {
-                 responseTime.year = System.DateTime.Now.Year;
-                responseTime.month = System.DateTime.Now.Month;
-                responseTime.day = System.DateTime.Now.Day;
-             responseTime.hour = System.DateTime.Now.Hour;
-                                responseTime.minute = System.DateTime.Now.Minute;
-                                responseTime.sencond = System.DateTime.Now.Second;
+                System.DateTime now = System.DateTime.Now;
+                 responseTime.year = now.Year;
+                responseTime.month = now.Month;
+                responseTime.day = now.Day;
+             responseTime.hour = now.Hour;
+                                responseTime.minute = now.Minute;
+                                responseTime.sencond = now.Second;
                                 // Runs before hasCalled and serverType are cleared, so the record
                                 // still sees the call's state.
                                 saveRecord();
