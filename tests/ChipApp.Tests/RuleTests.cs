@@ -60,13 +60,13 @@ namespace ChipApp.Tests
         }
 
         [Fact]
-        public void NunToCharConvertsOnlyItsRange()
+        public void NumToCharConvertsOnlyItsRange()
         {
-            Assert.Equal("0", ServiceAndRecord.NunToChar(48));
-            Assert.Equal("z", ServiceAndRecord.NunToChar(122));
-            Assert.Equal(" ", ServiceAndRecord.NunToChar(32));
-            Assert.Equal("数字不在转换范围内", ServiceAndRecord.NunToChar(47));
-            Assert.Equal("数字不在转换范围内", ServiceAndRecord.NunToChar(123));
+            Assert.Equal("0", ServiceAndRecord.NumToChar(48));
+            Assert.Equal("z", ServiceAndRecord.NumToChar(122));
+            Assert.Equal(" ", ServiceAndRecord.NumToChar(32));
+            Assert.Equal("数字不在转换范围内", ServiceAndRecord.NumToChar(47));
+            Assert.Equal("数字不在转换范围内", ServiceAndRecord.NumToChar(123));
         }
 
         [Theory]

@@ -42,15 +42,15 @@ namespace ChipApp.Pages
             }
             else
             {
-                string s3 = "5973654368697000070003";
-                s3 += Year_.ToString("X2");
-                s3 += Month_.ToString("X2");
-                s3 += Day_.ToString("X2");
+                string sendstr = "5973654368697000070003";
+                sendstr += Year_.ToString("X2");
+                sendstr += Month_.ToString("X2");
+                sendstr += Day_.ToString("X2");
                 // The checksum adds the three fields to the command bytes 0x07 and 0x03; for
                 // 24-01-05 that is 24+1+5+7+3=40, written as 28.
                 sum = (byte)(Year_ + Month_ + Day_ + 0x07 + 0x03);
-                s3 += (sum % 0xff).ToString("X2");
-                so.SerialSendHex(s3);
+                sendstr += (sum % 0xff).ToString("X2");
+                so.SerialSendHex(sendstr);
             }
         }
 
@@ -82,14 +82,14 @@ namespace ChipApp.Pages
             }
             else
             {
-                string s3 = "5973654368697000080003";
-                s3 += Hour_.ToString("X2");
-                s3 += Minute_.ToString("X2");
-                s3 += Second_.ToString("X2");
+                string sendstr = "5973654368697000080003";
+                sendstr += Hour_.ToString("X2");
+                sendstr += Minute_.ToString("X2");
+                sendstr += Second_.ToString("X2");
                 // For 09:30:00 the sum is 9+30+0+8+3=50, written as 32.
                 sum = (byte)(Hour_ + Minute_ + Second_ + 0x08 + 0x03);
-                s3 += (sum % 0xff).ToString("X2");
-                so.SerialSendHex(s3);
+                sendstr += (sum % 0xff).ToString("X2");
+                so.SerialSendHex(sendstr);
             }
         }
     }

@@ -76,7 +76,7 @@ namespace ChipApp.Pages
         /// Only codes 48 to 122 and the space are converted; anything else returns a fixed message
         /// instead of a single character.
         /// </summary>
-        public static string NunToChar(int number)//数字转字符
+        public static string NumToChar(int number)//数字转字符
         {
             if ((number >= 48) && (number <= 122))
             {

@@ -227,17 +227,17 @@ namespace ChipApp.Pages
         /// </summary>
         private void So_OnReceiveProductInfo(SerialOperation ser)
         {
-            int rfDate;
+            int rfData;
             try
             {
                 List<byte> result = new List<byte>();
                 int i = 0;
                 while (ser.resultBytes.Count > 0)
                 {
-                    var ok = ser.resultBytes.TryDequeue(out var result2);
+                    var ok = ser.resultBytes.TryDequeue(out var value);
                     if (ok)
                     {
-                        result.Add(result2);
+                        result.Add(value);
                     }
                     else
                     {
@@ -260,13 +260,13 @@ namespace ChipApp.Pages
                               RecieveBuffer[6] == 0x00)
                         {
                             //将RF应答的数据转化为整形
-                            rfDate = (RecieveBuffer[7] << 24) + (RecieveBuffer[8] << 16) +
+                            rfData = (RecieveBuffer[7] << 24) + (RecieveBuffer[8] << 16) +
                                         (RecieveBuffer[9] << 8) + RecieveBuffer[10];
                             // A zero value is ignored, and the lookup runs off the serial thread.
-                            if (rfDate != 0)
+                            if (rfData != 0)
                             {
                                 //数据传递
-                                Task.Run(() => dataOperation(rfDate));
+                                Task.Run(() => dataOperation(rfData));
                             }
                         }
                     }

@@ -99,10 +99,10 @@ namespace ChipApp.Pages
                         int i = 0;
                         while (ser.resultBytes.Count > 0)
                         {
-                            var ok = ser.resultBytes.TryDequeue(out var result2);
+                            var ok = ser.resultBytes.TryDequeue(out var value);
                             if (ok)
                             {
-                                received.Add(result2);
+                                received.Add(value);
                             }
                             else
                             {
@@ -126,9 +126,9 @@ namespace ChipApp.Pages
                             // colon-separated fields.
                             if (RecieveBuffer[7] == ':')
                             {
-                                string HCKKD = Encoding.UTF8.GetString(RecieveBuffer.ToArray());
-                                string nosbin = HCKKD.Replace("\n", string.Empty);
-                                string[] arrayStr = nosbin.Split(':');
+                                string replyText = Encoding.UTF8.GetString(RecieveBuffer.ToArray());
+                                string singleLine = replyText.Replace("\n", string.Empty);
+                                string[] arrayStr = singleLine.Split(':');
                                 if (arrayStr.Length == 3)
                                 {
                                     // The third field names the port that answered; every port not

@@ -187,12 +187,12 @@ namespace ChipApp.Pages
                             {
                                 StringBuilder builder = new StringBuilder();
                                 // Each slot holds a 12-character name starting at offset 11; bytes
-                                // outside the range NunToChar accepts come back as its fixed
+                                // outside the range NumToChar accepts come back as its fixed
                                 // fallback text.
                                 for (int j = 0; j < 12; j++)
                                 {
                                     byte reX = results[i + j + 11];
-                                    var _charString = ServiceAndRecord.NunToChar(reX);
+                                    var _charString = ServiceAndRecord.NumToChar(reX);
                                     builder.Append(_charString);
                                 }
 
@@ -237,13 +237,13 @@ namespace ChipApp.Pages
                             // service index, year, month, day, hour, minute, second and then the
                             // response seconds.
                             int DataIndex = 11 + i;
-                            TempRow[0] = ServiceAndRecord.NunToChar(results[DataIndex++]) + ServiceAndRecord.NunToChar(results[DataIndex++]) + ServiceAndRecord.NunToChar(results[DataIndex++]) + ServiceAndRecord.NunToChar(results[DataIndex++]);
+                            TempRow[0] = ServiceAndRecord.NumToChar(results[DataIndex++]) + ServiceAndRecord.NumToChar(results[DataIndex++]) + ServiceAndRecord.NumToChar(results[DataIndex++]) + ServiceAndRecord.NumToChar(results[DataIndex++]);
                             var _serverType = results[DataIndex++];
                             var _year = results[DataIndex++];
-                            var _mouth = results[DataIndex++];
+                            var _month = results[DataIndex++];
                             var _day = results[DataIndex++];
                             // The year byte is two-digit, so 24 becomes "2024" and 5 becomes "2005".
-                            TempRow[1] = $"20{_year:D2}-{_mouth}-{_day}";
+                            TempRow[1] = $"20{_year:D2}-{_month}-{_day}";
                             var _hour = results[DataIndex++];
                             var _minute = results[DataIndex++];
                             var _second = results[DataIndex++];
