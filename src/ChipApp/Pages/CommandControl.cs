@@ -72,7 +72,7 @@ namespace ChipApp.Pages
         {
             string sendstr = "597365436869700005000005";
 
-            bool ok = so.SerialSendHex(sendstr);
+            so.SerialSendHex(sendstr);
         }
 
         public static void DeletRecordingInfo(SerialOperation so)

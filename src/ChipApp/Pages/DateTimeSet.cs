@@ -20,9 +20,6 @@ namespace ChipApp.Pages
 
             byte Year_, Month_, Day_;
             byte sum;
-            Year_ = 0;
-            Month_ = 0;
-            Day_ = 0;
             // The year is range-checked as given, so a four-digit year gets the year message.
             Year_ = (byte)Year;
             Month_ = Convert.ToByte(Month);
@@ -62,9 +59,6 @@ namespace ChipApp.Pages
         {
             byte Hour_, Minute_, Second_;
             byte sum;
-            Hour_ = 0;
-            Minute_ = 0;
-            Second_ = 0;
             Hour_ = Convert.ToByte(Hour);
             Minute_ = Convert.ToByte(Minute);
             Second_ = Convert.ToByte(Second);

@@ -165,8 +165,6 @@ namespace ChipApp.Pages
             {
                 try
                 {
-                    string sendataTemp;
-                    sendataTemp = data;
                     // The string must hold an even number of hex digits; a trailing odd digit is
                     // dropped, and a non-hex pair throws and is reported.
                     byte[] dataArray = new byte[data.Length / 2];

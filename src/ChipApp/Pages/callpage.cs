@@ -230,22 +230,19 @@ namespace ChipApp.Pages
             int rfData;
             try
             {
-                List<byte> result = new List<byte>();
-                int i = 0;
+                List<byte> RecieveBuffer = new List<byte>();
                 while (ser.resultBytes.Count > 0)
                 {
                     var ok = ser.resultBytes.TryDequeue(out var value);
                     if (ok)
                     {
-                        result.Add(value);
+                        RecieveBuffer.Add(value);
                     }
                     else
                     {
                         //出队列失败
                     }
-                    i++;
                 }
-                List<byte> RecieveBuffer = result.ToList();
 
                 // A frame needs at least 11 bytes: a five-byte header, two zero bytes, and four
                 // data bytes.

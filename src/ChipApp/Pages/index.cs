@@ -27,13 +27,13 @@ namespace ChipApp.Pages
         public index()
         {
             //设置语言
-            string lang = GetUserStore("userLanguage");
+            string lang = GetUserStore(AppConst.USERLANG);
             // An unknown or missing language is replaced by en_US and saved, so later starts use a
             // supported value.
             if (!langList.Exists(u => u == lang))
             {
                 lang = "en_US";
-                SetUserStore("userLanguage", lang);
+                SetUserStore(AppConst.USERLANG, lang);
             }
 
             LangUtil.SetCulture(lang);
@@ -52,18 +52,13 @@ namespace ChipApp.Pages
         [JSFunction]
         public void ShowMainForm(string port)
         {
-            bool istrue = true;
-            if (istrue)
+            logger.Info("主界面");
+            OwnerForm.Hide();
+            // The chosen port is handed to the call page, which opens it again itself.
+            new Form2(@"res://ChipApp/Views/callpage.html")
             {
-                logger.Info("主界面");
-                OwnerForm.Hide();
-                // The chosen port is handed to the call page, which opens it again itself.
-                new Form2(@"res://ChipApp/Views/callpage.html")
-                {
-                    Port = port
-                }.Show();
-
-            }
+                Port = port
+            }.Show();
         }
 
         [JSFunction]
@@ -95,22 +90,19 @@ namespace ChipApp.Pages
                     //成功输出
                     so.OnReceiveProductInfo += delegate (SerialOperation ser)
                     {
-                        List<byte> received = new List<byte>();
-                        int i = 0;
+                        List<byte> RecieveBuffer = new List<byte>();
                         while (ser.resultBytes.Count > 0)
                         {
                             var ok = ser.resultBytes.TryDequeue(out var value);
                             if (ok)
                             {
-                                received.Add(value);
+                                RecieveBuffer.Add(value);
                             }
                             else
                             {
                                 //出队列失败
                             }
-                            i++;
                         }
-                        List<byte> RecieveBuffer = received.ToList();
 
                         // Replies shorter than 11 bytes are ignored, because the last 11 bytes are
                         // cut off before parsing.

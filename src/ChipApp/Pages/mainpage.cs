@@ -121,9 +121,7 @@ namespace ChipApp.Pages
                 // An empty culture name is passed before parsing so resource strings below follow
                 // whatever LangUtil maps that to.
                 ChipApp.Utils.LangUtil.SetCulture("");
-                List<byte> items = new List<byte>();
-
-                int TempCount = 0;
+                List<byte> results = new List<byte>();
 
                 // Drains everything buffered, so the next reply starts from an empty queue.
                 while (ser.resultBytes.Count > 0)
@@ -131,15 +129,13 @@ namespace ChipApp.Pages
                     bool res = ser.resultBytes.TryDequeue(out byte result);
                     if (res)
                     {
-                        items.Add(result);
+                        results.Add(result);
                     }
                     else
                     {
                         Debug.WriteLine("fail");
                     }
-                    TempCount = TempCount + 1;
                 }
-                var results = items.ToList();
                 // Drops the last 11 bytes, which are assumed to be the trailing frame bytes; fewer
                 // than 11 buffered bytes are all dropped and get the no-data message below.
                 results.RemoveRange(Math.Max(results.Count - 11, 0), Math.Min(results.Count, 11));
@@ -272,7 +268,7 @@ namespace ChipApp.Pages
                                 ServiceAndRecord.ExcelInterval = results[DataIndex].ToString() + "sec";
                                 // Answer time is call time plus the response seconds, e.g.
                                 // 10:59:50 plus 15 gives 39605 s, shown as 11:0:5.
-                                TimeSent = _hour * 60 * 60 + _minute * 60 + _second + (int)results[DataIndex];
+                                TimeSent = _hour * 60 * 60 + _minute * 60 + _second + results[DataIndex];
                             }
                             // TimeSent of 0 for unanswered or timed-out calls gives an answer time
                             // of 0:0:0.

@@ -56,7 +56,6 @@ namespace ChipApp.Utils
         {
             // Builds the sheet in memory, writes it to FileName, then opens it with the associated
             // program.
-            Stopwatch wath = new Stopwatch();
             try
             {
                 bool isSave = false;

@@ -33,8 +33,7 @@ namespace ChipApp.Utils
         {
             if (!string.IsNullOrEmpty(json))
             {
-                T tentity = JsonConvert.DeserializeObject<T>(json);
-                return tentity;
+                return JsonConvert.DeserializeObject<T>(json);
             }
             else
                 return new T();

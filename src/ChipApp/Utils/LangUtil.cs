@@ -14,7 +14,7 @@ namespace ChipApp.Utils
             // An empty value falls back to the stored userLanguage setting.
             if (string.IsNullOrEmpty(value))
             {
-                value = ConfigurationManager.AppSettings["userLanguage"];
+                value = ConfigurationManager.AppSettings[ChipApp.Model.AppConst.USERLANG];
             }
             // Stored names use an underscore, as in zh_CN, while CultureInfo needs a hyphen, as in
             // zh-CN.
