@@ -97,8 +97,8 @@ namespace BeldeVio
                 callTime.sencond = now.Second;
                 return true;
             }
-            else 
-            return false;
+            else
+                return false;
         }
 
         public bool isResponseId(int id)
@@ -107,17 +107,17 @@ namespace BeldeVio
             if (id == responseId && hasCalled)
             {
                 System.DateTime now = System.DateTime.Now;
-                 responseTime.year = now.Year;
+                responseTime.year = now.Year;
                 responseTime.month = now.Month;
                 responseTime.day = now.Day;
-             responseTime.hour = now.Hour;
-                                responseTime.minute = now.Minute;
-                                responseTime.sencond = now.Second;
-                                // Runs before hasCalled and serverType are cleared, so the record
-                                // still sees the call's state.
-                                saveRecord();
-                                hasCalled = false;
-                                serverType = null;
+                responseTime.hour = now.Hour;
+                responseTime.minute = now.Minute;
+                responseTime.sencond = now.Second;
+                // Runs before hasCalled and serverType are cleared, so the record
+                // still sees the call's state.
+                saveRecord();
+                hasCalled = false;
+                serverType = null;
                 return true;
             }
             else

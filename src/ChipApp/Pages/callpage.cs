@@ -109,7 +109,7 @@ namespace ChipApp.Pages
             }
 
             //退出表的状态
-             ExitAddStatue();
+            ExitAddStatue();
         }
 
         //增加一个呼叫类型
