@@ -107,8 +107,7 @@ namespace ChipApp.Pages
             saveFile.RestoreDirectory = true;
             if (saveFile.ShowDialog() == DialogResult.OK)
             {
-                filename = saveFile.FileName.ToString();
-                string fileShortName = filename.Substring(filename.LastIndexOf("\\") + 1);
+                filename = saveFile.FileName;
                 System.IO.FileStream file = new System.IO.FileStream(filename, System.IO.FileMode.Create);
                 hssfworkbook.Write(file);
                 file.Close();

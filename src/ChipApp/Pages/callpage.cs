@@ -246,7 +246,7 @@ namespace ChipApp.Pages
 
                 // A frame needs at least 11 bytes: a five-byte header, two zero bytes, and four
                 // data bytes.
-                if (RecieveBuffer.Count > 0 && RecieveBuffer.Count >= 11)
+                if (RecieveBuffer.Count >= 11)
                 {
 
                     //应答

@@ -139,7 +139,7 @@ namespace ChipApp.Pages
                 // Drops the last 11 bytes, which are assumed to be the trailing frame bytes; fewer
                 // than 11 buffered bytes are all dropped and get the no-data message below.
                 results.RemoveRange(Math.Max(results.Count - 11, 0), Math.Min(results.Count, 11));
-                if (results.Count > 0 &&  results.Count >= 9)
+                if (results.Count >= 9)
                 {
                     // An 18-byte reply with byte 8 equal to 29 is the product-info answer; the
                     // guard below is always true here because Count is already 18.
