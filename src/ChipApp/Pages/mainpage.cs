@@ -187,8 +187,8 @@ namespace ChipApp.Pages
                                 // fallback text.
                                 for (int j = 0; j < 12; j++)
                                 {
-                                    byte reX = results[i + j + 11];
-                                    var _charString = ServiceAndRecord.NumToChar(reX);
+                                    byte charCode = results[i + j + 11];
+                                    var _charString = ServiceAndRecord.NumToChar(charCode);
                                     builder.Append(_charString);
                                 }
 
