@@ -212,17 +212,15 @@ namespace ChipApp.Pages
             }
             else
             {
-                
-               
-                    for (int j = 0; j < data.Length; j++)
-                    {
-                        resultBytes.Enqueue(data[j]);
-                    }
-                  
-                    // Snapshots the whole queue so the end-of-frame check sees bytes from earlier
-                    // chunks too.
-                    byte[] _resultBytes = resultBytes.ToArray();
-                
+                for (int j = 0; j < data.Length; j++)
+                {
+                    resultBytes.Enqueue(data[j]);
+                }
+
+                // Snapshots the whole queue so the end-of-frame check sees bytes from earlier
+                // chunks too.
+                byte[] _resultBytes = resultBytes.ToArray();
+
                 logger.Info($"接收数据长度:{_resultBytes.Length}");
                 // A reply is complete when the buffered bytes end with 01 FF 08 11; until then
                 // chunks keep accumulating in resultBytes.
